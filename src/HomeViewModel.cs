@@ -153,8 +153,9 @@ namespace PstSplit.ViewModels
                                     IsSelected = false
                                 };
 
-                                // Corrupt validation
-                                if (!IsValidPdfFile(fileName))
+                                // Corrupt validation; a password-protected file passes on to
+                                // TryOpenPdf, which asks for its password.
+                                if (!IsValidPdfFile(fileName, true))
                                 {
                                     MessageBox.Show(
                                         "This pdf file is corrupted or open in another platform:\n" + Path.GetFileName(fileName),
@@ -582,15 +583,20 @@ namespace PstSplit.ViewModels
         }
 
         /// <summary>
-        /// A file counts as readable when the PDF library opens it and reports at least one page;
-        /// any exception, a format error or otherwise, yields false.
+        /// A file counts as readable when the PDF library opens it and reports at least one page,
+        /// or, with passwordAllowed, when it only needs a password; any other exception, a format
+        /// error or otherwise, yields false.
         /// </summary>
-        private bool IsValidPdfFile(string filePath)
+        private bool IsValidPdfFile(string filePath, bool passwordAllowed = false)
         {
             try
             {
                 using Aspose.Pdf.Document doc = new Aspose.Pdf.Document(filePath);
                 return doc.Pages.Count > 0;
+            }
+            catch (Aspose.Pdf.InvalidPasswordException) when (passwordAllowed)
+            {
+                return true;
             }
             catch (Aspose.Pdf.InvalidPdfFileFormatException)
             {

@@ -272,9 +272,9 @@ namespace PstSplit.ViewModels
             }, null);
 
 
-            // After confirmation, requests cancellation and updates the status text. The worker
-            // stops at its next IsCancellationRequested check, so the page, range or file in
-            // progress completes first.
+            // After confirmation, marks the job cancelled, requests cancellation and updates the
+            // status text. The worker stops at its next IsCancellationRequested check, so the
+            // page, range or file in progress completes first.
             StopCommand = new RelayCommand((o) =>
             {
                 if (MessageBox.Show("Are you sure you want to stop the process?",
@@ -283,6 +283,7 @@ namespace PstSplit.ViewModels
                     MessageBoxImage.Question)
                     == MessageBoxResult.Yes)
                 {
+                    _isCancelled = true;
                     _cts.Cancel();
                     Status = "Stopping...";
                     IsIndeterminateProgress = false;
@@ -362,18 +363,23 @@ namespace PstSplit.ViewModels
 
 
                 // Reached after ProcessFiles returns normally, including after a stop request,
-                // because the loops exit with return or break rather than throwing.
+                // because the loops exit with return or break rather than throwing; a stop then
+                // ends through the OperationCanceledException path below.
                 if (!_isCancelled)
                 {
                    
                     FinishProcess();
                 }
+                else
+                {
+                    throw new OperationCanceledException();
+                }
                 #endregion
             }
             catch (OperationCanceledException)
             {
-                // Reached only if something under the await throws OperationCanceledException.
-                // This already runs on the UI thread, so Invoke executes the callback inline.
+                // Reached when a confirmed stop has ended the job. This already runs on the UI
+                // thread, so Invoke executes the callback inline.
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     Status = "Cancelled";
@@ -1383,8 +1389,9 @@ namespace PstSplit.ViewModels
 
         /// <summary>
         /// Packs consecutive pages into parts no larger than SizeMB, measured by saving the growing
-        /// part to memory after each added page. Every added page costs a full in-memory save, so
-        /// time grows with the number of pages per part.
+        /// part to memory after each added page; a page larger than that on its own makes a part
+        /// alone. Every added page costs a full in-memory save, so time grows with the number of
+        /// pages per part.
         /// </summary>
         private void SplitBySize(PdfFile pdf)
         {
@@ -1420,7 +1427,7 @@ namespace PstSplit.ViewModels
 
                     Aspose.Pdf.Document output =
                         new Aspose.Pdf.Document();
-                    // The last page known to fit; the next part starts right after it.
+                    // The last page of this part; the next part starts right after it.
                     int lastValidPage = currentPage;
                     for (
                         int i = currentPage;
@@ -1449,6 +1456,13 @@ namespace PstSplit.ViewModels
 
                             lastValidPage = i;
                         }
+                    }
+
+                    // A page larger than the limit on its own is written alone, as in
+                    // SplitMergedPdfBySize.
+                    if (output.Pages.Count == 0)
+                    {
+                        output.Pages.Add(source.Pages[currentPage]);
                     }
                     string outputFile = BuildOutputPath(
                                         pdf,
