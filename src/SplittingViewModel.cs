@@ -1930,8 +1930,8 @@ namespace PstSplit.ViewModels
                     return;
                 }
 
-                // A new PDF goes to Merged.pdf in the Merged PDF subfolder; otherwise the chosen
-                // PDF is extended and saved under a new name.
+                // A new PDF goes to Merged.pdf, or the next unused Merged_<n>.pdf, in the Merged
+                // PDF subfolder; otherwise the chosen PDF is extended and saved under a new name.
                 if (_mergeOptions.CreateNewPdf)
                 {
                     MergeIntoNewPdf();
@@ -1958,9 +1958,9 @@ namespace PstSplit.ViewModels
 
         /// <summary>
         /// Builds one document from every source that still exists, in list order, using each
-        /// file's ranges where given, then saves it as "Merged.pdf" in the Merged PDF subfolder and
-        /// optionally splits that file by size. Sources missing at this point are skipped without a
-        /// row.
+        /// file's ranges where given, then saves it as "Merged.pdf", or "Merged_&lt;n&gt;.pdf" when
+        /// that name is taken, in the Merged PDF subfolder and optionally splits that file by size.
+        /// Sources missing at this point are skipped without a row.
         /// </summary>
         private void MergeIntoNewPdf()
         {
@@ -2077,6 +2077,21 @@ namespace PstSplit.ViewModels
                    mergedFolder,
                    "Merged.pdf");
 
+                int fileCounter = 1;
+
+                // The session folder is shared by every run of the day, so, as in
+                // MergeIntoExistingPdf, a name not yet used is picked: "Merged.pdf", then
+                // "Merged_1.pdf", "Merged_2.pdf" and so on.
+                while (File.Exists(outputFile))
+                {
+                    outputFile =
+                        Path.Combine(
+                            mergedFolder,
+                            $"Merged_{fileCounter}.pdf");
+
+                    fileCounter++;
+                }
+
                 // Attachments and the trial watermark are applied to the combined document just
                 // before it is saved.
                 RemoveAttachments(mergedPdf);
@@ -2097,7 +2112,7 @@ namespace PstSplit.ViewModels
                 if (_mergeOptions.IsMergeBySize &&
                     _mergeOptions.SplitSize > 0)
                 {
-                    // Writes Merged_Part_n files beside Merged.pdf; the full merged file stays on
+                    // Writes <merged name>_Part_n files beside the merged file, which stays on
                     // disk and in the list.
                     SplitMergedPdfBySize(outputFile);
                 }
@@ -2298,10 +2313,10 @@ namespace PstSplit.ViewModels
             }
         }
         /// <summary>
-        /// Reopens the saved merged file and writes "Merged_Part_&lt;n&gt;.pdf" chunks in the same
-        /// folder, each grown page by page until its in-memory save exceeds the limit. SplitSize
-        /// means GB only when SplitSizeUnit is exactly "GB", otherwise MB: 2 with "MB" gives
-        /// 2,097,152 bytes.
+        /// Reopens the saved merged file and writes "&lt;merged name&gt;_Part_&lt;n&gt;.pdf" chunks
+        /// in the same folder, each grown page by page until its in-memory save exceeds the limit.
+        /// SplitSize means GB only when SplitSizeUnit is exactly "GB", otherwise MB: 2 with "MB"
+        /// gives 2,097,152 bytes.
         /// </summary>
         private void SplitMergedPdfBySize(string mergedPdf)
         {
@@ -2370,12 +2385,12 @@ namespace PstSplit.ViewModels
                         lastValidPage = pageNo;
                     }
 
-                    // Part names are fixed, so parts from an earlier run in the same folder with
-                    // the same numbers are written again.
+                    // Parts are named after the merged file, so each merged file's parts have
+                    // names of their own.
                     string outputPath =
                         Path.Combine(
                             Path.GetDirectoryName(mergedPdf),
-                            $"Merged_Part_{fileNo}.pdf");
+                            $"{Path.GetFileNameWithoutExtension(mergedPdf)}_Part_{fileNo}.pdf");
                     RemoveAttachments(chunk);
                     ApplyDemoWatermark(chunk);
                     chunk.Save(outputPath);
