@@ -929,20 +929,12 @@ namespace PstSplit.ViewModels
         {
             int pageNo = _splitOptions.PageNumber;
 
-            Aspose.Pdf.Document source;
-
-
-
             // A null, empty or blank password opens the file without one. Aspose page collections
             // are 1-based, which every page loop in this class follows.
-            if (string.IsNullOrWhiteSpace(pdf.Password))
-            {
-                source = new Aspose.Pdf.Document(pdf.Path);
-            }
-            else
-            {
-                source = new Aspose.Pdf.Document(pdf.Path, pdf.Password);
-            }
+            using Aspose.Pdf.Document source =
+                string.IsNullOrWhiteSpace(pdf.Password)
+                ? new Aspose.Pdf.Document(pdf.Path)
+                : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
             // Attachments are removed from the source before any page is copied out of it.
             RemoveAttachments(source);
             // Out-of-range requests write nothing: page 7 of a 5-page file gives an "Invalid Page
@@ -961,7 +953,7 @@ namespace PstSplit.ViewModels
                 return;
             }
 
-            Aspose.Pdf.Document outputPdf =
+            using Aspose.Pdf.Document outputPdf =
                 new Aspose.Pdf.Document();
 
             // Add page
@@ -1002,25 +994,17 @@ namespace PstSplit.ViewModels
         /// </summary>
         private void SplitEachPage(PdfFile pdf)
         {
-            Aspose.Pdf.Document source;
-
-
-
-            if (string.IsNullOrWhiteSpace(pdf.Password))
-            {
-                source = new Aspose.Pdf.Document(pdf.Path);
-            }
-            else
-            {
-                source = new Aspose.Pdf.Document(pdf.Path, pdf.Password);
-            }
+            using Aspose.Pdf.Document source =
+                string.IsNullOrWhiteSpace(pdf.Password)
+                ? new Aspose.Pdf.Document(pdf.Path)
+                : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
             RemoveAttachments(source);
             for (int i = 1; i <= source.Pages.Count; i++)
             {
                 // Stopping here leaves the pages already written on disk and listed.
                 if (_cts.IsCancellationRequested) return;
 
-                Aspose.Pdf.Document output = new Aspose.Pdf.Document();
+                using Aspose.Pdf.Document output = new Aspose.Pdf.Document();
 
                 output.Pages.Add(source.Pages[i]);
 
@@ -1084,18 +1068,10 @@ namespace PstSplit.ViewModels
                 {
                     return;
                 }
-                Aspose.Pdf.Document source;
-
-
-
-                if (string.IsNullOrWhiteSpace(pdf.Password))
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path);
-                }
-                else
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path, pdf.Password);
-                }
+                using Aspose.Pdf.Document source =
+                    string.IsNullOrWhiteSpace(pdf.Password)
+                    ? new Aspose.Pdf.Document(pdf.Path)
+                    : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
                 RemoveAttachments(source);
                 // Spaces, commas and semicolons are all separators, and empty entries from runs
                 // such as ", ," are dropped.
@@ -1117,7 +1093,7 @@ namespace PstSplit.ViewModels
                             continue;
                         }
 
-                        Aspose.Pdf.Document output =
+                        using Aspose.Pdf.Document output =
                             new Aspose.Pdf.Document();
 
                         output.Pages.Add(source.Pages[pageNo]);
@@ -1195,18 +1171,10 @@ namespace PstSplit.ViewModels
                 if (!int.TryParse(range[1],
                     out int end))
                     return;
-                Aspose.Pdf.Document source;
-
-
-
-                if (string.IsNullOrWhiteSpace(pdf.Password))
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path);
-                }
-                else
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path, pdf.Password);
-                }
+                using Aspose.Pdf.Document source =
+                    string.IsNullOrWhiteSpace(pdf.Password)
+                    ? new Aspose.Pdf.Document(pdf.Path)
+                    : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
                 RemoveAttachments(source);
                 // Clamps to the document, so only ranges lying wholly beyond the end produce
                 // nothing.
@@ -1221,7 +1189,7 @@ namespace PstSplit.ViewModels
                 if (start > end)
                     return;
 
-                Aspose.Pdf.Document output =
+                using Aspose.Pdf.Document output =
                     new Aspose.Pdf.Document();
 
                 // Progress counts pages within the range: page 3 of "3-7" reports 1 of 5.
@@ -1287,18 +1255,10 @@ namespace PstSplit.ViewModels
                 {
                     return;
                 }
-                Aspose.Pdf.Document source;
-
-
-
-                if (string.IsNullOrWhiteSpace(pdf.Password))
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path);
-                }
-                else
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path, pdf.Password);
-                }
+                using Aspose.Pdf.Document source =
+                    string.IsNullOrWhiteSpace(pdf.Password)
+                    ? new Aspose.Pdf.Document(pdf.Path)
+                    : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
                 RemoveAttachments(source);
                 string[] ranges =
                     _splitOptions.MultipleRanges.Split(
@@ -1333,7 +1293,7 @@ namespace PstSplit.ViewModels
                     if (start > end)
                         continue;
 
-                    Aspose.Pdf.Document output =
+                    using Aspose.Pdf.Document output =
                         new Aspose.Pdf.Document();
 
                     for (int i = start; i <= end; i++)
@@ -1400,16 +1360,10 @@ namespace PstSplit.ViewModels
                 if (_splitOptions.SizeMB <= 0)
                     return;
 
-                Aspose.Pdf.Document source;
-
-                if (string.IsNullOrWhiteSpace(pdf.Password))
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path);
-                }
-                else
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path, pdf.Password);
-                }
+                using Aspose.Pdf.Document source =
+                    string.IsNullOrWhiteSpace(pdf.Password)
+                    ? new Aspose.Pdf.Document(pdf.Path)
+                    : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
                 RemoveAttachments(source);
                 // SizeMB 5 gives 5,242,880 bytes; the 1024L factors make the product a long.
                 long maxBytes =
@@ -1425,7 +1379,7 @@ namespace PstSplit.ViewModels
                     if (_cts.IsCancellationRequested)
                         return;
 
-                    Aspose.Pdf.Document output =
+                    using Aspose.Pdf.Document output =
                         new Aspose.Pdf.Document();
                     // The last page of this part; the next part starts right after it.
                     int lastValidPage = currentPage;
@@ -1519,18 +1473,10 @@ namespace PstSplit.ViewModels
         {
             try
             {
-                Aspose.Pdf.Document source;
-
-
-
-                if (string.IsNullOrWhiteSpace(pdf.Password))
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path);
-                }
-                else
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path, pdf.Password);
-                }
+                using Aspose.Pdf.Document source =
+                    string.IsNullOrWhiteSpace(pdf.Password)
+                    ? new Aspose.Pdf.Document(pdf.Path)
+                    : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
                 RemoveAttachments(source);
                 int totalPages = source.Pages.Count;
 
@@ -1542,7 +1488,7 @@ namespace PstSplit.ViewModels
                     CurrentFileName =
                         $"{pdf.FileName} - Page {i}";
 
-                    Aspose.Pdf.Document output =
+                    using Aspose.Pdf.Document output =
                         new Aspose.Pdf.Document();
 
                     output.Pages.Add(
@@ -1596,20 +1542,12 @@ namespace PstSplit.ViewModels
         {
             try
             {
-                Aspose.Pdf.Document source;
-
-
-
-                if (string.IsNullOrWhiteSpace(pdf.Password))
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path);
-                }
-                else
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path, pdf.Password);
-                }
+                using Aspose.Pdf.Document source =
+                    string.IsNullOrWhiteSpace(pdf.Password)
+                    ? new Aspose.Pdf.Document(pdf.Path)
+                    : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
                 RemoveAttachments(source);
-                Aspose.Pdf.Document output =
+                using Aspose.Pdf.Document output =
                     new Aspose.Pdf.Document();
 
                 int total = source.Pages.Count;
@@ -1672,20 +1610,12 @@ namespace PstSplit.ViewModels
         {
             try
             {
-                Aspose.Pdf.Document source;
-
-
-
-                if (string.IsNullOrWhiteSpace(pdf.Password))
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path);
-                }
-                else
-                {
-                    source = new Aspose.Pdf.Document(pdf.Path, pdf.Password);
-                }
+                using Aspose.Pdf.Document source =
+                    string.IsNullOrWhiteSpace(pdf.Password)
+                    ? new Aspose.Pdf.Document(pdf.Path)
+                    : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
                 RemoveAttachments(source);
-                Aspose.Pdf.Document output =
+                using Aspose.Pdf.Document output =
                     new Aspose.Pdf.Document();
 
                 int total = source.Pages.Count;
@@ -1984,7 +1914,7 @@ namespace PstSplit.ViewModels
 
                     return;
                 }
-                Aspose.Pdf.Document mergedPdf =
+                using Aspose.Pdf.Document mergedPdf =
                     new Aspose.Pdf.Document();
 
                 for (int i = 0; i < _selectedFiles.Count; i++)
@@ -1999,16 +1929,10 @@ namespace PstSplit.ViewModels
                     if (!File.Exists(pdf.Path))
                         continue;
 
-                    Aspose.Pdf.Document source;
-
-                    if (string.IsNullOrWhiteSpace(pdf.Password))
-                    {
-                        source = new Aspose.Pdf.Document(pdf.Path);
-                    }
-                    else
-                    {
-                        source = new Aspose.Pdf.Document(pdf.Path, pdf.Password);
-                    }
+                    using Aspose.Pdf.Document source =
+                        string.IsNullOrWhiteSpace(pdf.Password)
+                        ? new Aspose.Pdf.Document(pdf.Path)
+                        : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
                     RemoveAttachments(source);
 
                     // The index is the file's position in the list, so a skipped missing file
@@ -2182,7 +2106,7 @@ namespace PstSplit.ViewModels
 
                 // The existing PDF is opened without a password and is not passed to
                 // RemoveAttachments; only the appended sources are.
-                Aspose.Pdf.Document existingPdf =
+                using Aspose.Pdf.Document existingPdf =
                     new Aspose.Pdf.Document(
                         _mergeOptions.ExistingPdfPath);
 
@@ -2196,7 +2120,7 @@ namespace PstSplit.ViewModels
                     if (!File.Exists(pdf.Path))
                         continue;
 
-                    Aspose.Pdf.Document source =
+                    using Aspose.Pdf.Document source =
                         string.IsNullOrWhiteSpace(pdf.Password)
                         ? new Aspose.Pdf.Document(pdf.Path)
                         : new Aspose.Pdf.Document(pdf.Path, pdf.Password);
@@ -2337,7 +2261,7 @@ namespace PstSplit.ViewModels
                     maxBytes *= 1024L * 1024L;
                 }
 
-                Aspose.Pdf.Document source =
+                using Aspose.Pdf.Document source =
                     new Aspose.Pdf.Document(mergedPdf);
 
                 int fileNo = 1;
@@ -2348,7 +2272,7 @@ namespace PstSplit.ViewModels
                     if (_cts.IsCancellationRequested)
                         return;
 
-                    Aspose.Pdf.Document chunk =
+                    using Aspose.Pdf.Document chunk =
                         new Aspose.Pdf.Document();
 
                     int lastValidPage = pageNo;
