@@ -136,7 +136,7 @@ namespace PstSplit.ViewModels
                                 {
                                     MessageBox.Show(
                                         "This pdf file is already added:\n" + Path.GetFileName(fileName),
-                                        CToolDetails.ToolTile,
+                                        CToolDetails.ToolTitle,
                                         MessageBoxButton.OK,
                                         MessageBoxImage.Information);
 
@@ -159,7 +159,7 @@ namespace PstSplit.ViewModels
                                 {
                                     MessageBox.Show(
                                         "This pdf file is corrupted or open in another platform:\n" + Path.GetFileName(fileName),
-                                        CToolDetails.ToolTile,
+                                        CToolDetails.ToolTitle,
                                         MessageBoxButton.OK,
                                         MessageBoxImage.Warning);
 
@@ -206,7 +206,7 @@ namespace PstSplit.ViewModels
                     // throwing.
                     CLogger.GetObject().WriteLog(ex.Message);
                     MessageBox.Show("Unable to read pdf file. It may be corrupted or already open.",
-                        CToolDetails.ToolTile,
+                        CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Information);
                 }
@@ -237,7 +237,7 @@ namespace PstSplit.ViewModels
                                 {
                                     MessageBox.Show(
                                         "This pdf file is corrupted or open in another platform:\n" + Path.GetFileName(fileName),
-                                        CToolDetails.ToolTile,
+                                        CToolDetails.ToolTitle,
                                         MessageBoxButton.OK,
                                         MessageBoxImage.Warning);
 
@@ -281,7 +281,7 @@ namespace PstSplit.ViewModels
                 {
                     CLogger.GetObject().WriteLog(ex.Message);
                     MessageBox.Show("Unable to read pdf files from folder.",
-                        CToolDetails.ToolTile,
+                        CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Information);
                 }
@@ -322,7 +322,7 @@ namespace PstSplit.ViewModels
                     if (selectedFiles.Count == 0)
                     {
                         MessageBox.Show("No valid PDF files are available.",
-                            CToolDetails.ToolTile,
+                            CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
 
@@ -334,7 +334,7 @@ namespace PstSplit.ViewModels
                     if (IsMergeSelected && selectedFiles.Count < 2)
                     {
                         MessageBox.Show("Merge requires at least two PDF files.",
-                            CToolDetails.ToolTile,
+                            CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
 
@@ -402,7 +402,7 @@ namespace PstSplit.ViewModels
             {
                 if (MessageBox.Show(
                     "Do you want to remove all files?",
-                    CToolDetails.ToolTile,
+                    CToolDetails.ToolTitle,
                     MessageBoxButton.YesNo,
                     MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
@@ -467,7 +467,7 @@ namespace PstSplit.ViewModels
                 {
                     string enteredPassword = Interaction.InputBox(
                         $"'{Path.GetFileName(filePath)}' is password protected.\n\nEnter PDF password:",
-                        CToolDetails.ToolTile,
+                        CToolDetails.ToolTitle,
                         "");
 
                     if (string.IsNullOrWhiteSpace(enteredPassword))
@@ -485,7 +485,7 @@ namespace PstSplit.ViewModels
                         // A wrong password shows a warning and the loop asks again; any other
                         // exception leaves the method.
                         MessageBox.Show("Incorrect password.",
-                            CToolDetails.ToolTile,
+                            CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Warning);
                     }

@@ -278,7 +278,7 @@ namespace PstSplit.ViewModels
             StopCommand = new RelayCommand((o) =>
             {
                 if (MessageBox.Show("Are you sure you want to stop the process?",
-                    CToolDetails.ToolTile,
+                    CToolDetails.ToolTitle,
                     MessageBoxButton.YesNo,
                     MessageBoxImage.Question)
                     == MessageBoxResult.Yes)
@@ -320,7 +320,7 @@ namespace PstSplit.ViewModels
                     {
                         MessageBox.Show("Demo version processes only the first 5 PDF files.\n" +
                                        "Please activate the Professional version to process all files.",
-                                       CToolDetails.ToolTile,
+                                       CToolDetails.ToolTitle,
                                        MessageBoxButton.OK,
                                        MessageBoxImage.Information);
 
@@ -389,7 +389,7 @@ namespace PstSplit.ViewModels
 
                 MessageBox.Show(
                     "Processing has been cancelled.",
-                    CToolDetails.ToolTile,
+                    CToolDetails.ToolTitle,
                     MessageBoxButton.OK,
                     MessageBoxImage.Information);
             }
@@ -401,7 +401,7 @@ namespace PstSplit.ViewModels
 
                 MessageBox.Show(
                     ex.Message,
-                    CToolDetails.ToolTile,
+                    CToolDetails.ToolTitle,
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
 
@@ -452,7 +452,7 @@ namespace PstSplit.ViewModels
                       ref ErrorMessage) ==
                       LicenseApi.ItemStatus.LimitExceed)
                     {
-                        MessageBox.Show(ErrorMessage, CToolDetails.ToolTile,
+                        MessageBox.Show(ErrorMessage, CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
                         return;
@@ -731,7 +731,7 @@ namespace PstSplit.ViewModels
 
                 MessageBox.Show(
                     "Process completed successfully.",
-                    CToolDetails.ToolTile,
+                    CToolDetails.ToolTitle,
                     MessageBoxButton.OK,
                     MessageBoxImage.Information
                 );
@@ -802,7 +802,7 @@ namespace PstSplit.ViewModels
                 {
                     MessageBox.Show(
                         "Existing merge PDF has been deleted.",
-                        CToolDetails.ToolTile,
+                        CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
                 }));
@@ -1852,7 +1852,7 @@ namespace PstSplit.ViewModels
                     {
                         MessageBox.Show(
                             "Please select at least two PDF files.",
-                            CToolDetails.ToolTile,
+                            CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
                     }));
@@ -1879,7 +1879,7 @@ namespace PstSplit.ViewModels
 
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    MessageBox.Show(ex.Message, CToolDetails.ToolTile,
+                    MessageBox.Show(ex.Message, CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
                 }));
@@ -1907,7 +1907,7 @@ namespace PstSplit.ViewModels
                     {
                         MessageBox.Show(
                             "Invalid Merge Page Range.",
-                            CToolDetails.ToolTile,
+                            CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
                     }));
@@ -2053,7 +2053,7 @@ namespace PstSplit.ViewModels
                         Size = "-",
                         Status = "Failed"
                     });
-                    MessageBox.Show(ex.Message, CToolDetails.ToolTile,
+                    MessageBox.Show(ex.Message, CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
                 }));
@@ -2075,7 +2075,7 @@ namespace PstSplit.ViewModels
                     {
                         MessageBox.Show(
                             "Please select an existing PDF.",
-                            CToolDetails.ToolTile,
+                            CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
                     }));
@@ -2089,7 +2089,7 @@ namespace PstSplit.ViewModels
                     {
                         MessageBox.Show(
                             "Selected PDF does not exist.",
-                            CToolDetails.ToolTile,
+                            CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
                     }));
@@ -2230,7 +2230,7 @@ namespace PstSplit.ViewModels
                         Size = "-",
                         Status = "Failed"
                     });
-                    MessageBox.Show(ex.Message, CToolDetails.ToolTile,
+                    MessageBox.Show(ex.Message, CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
                 }));
@@ -2343,7 +2343,7 @@ namespace PstSplit.ViewModels
 
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    MessageBox.Show(ex.Message, CToolDetails.ToolTile,
+                    MessageBox.Show(ex.Message, CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
                 }));
@@ -2431,7 +2431,7 @@ namespace PstSplit.ViewModels
             {
                 MessageBox.Show(
                 "Unable to open destination path.\n" + ex.Message,
-                    CToolDetails.ToolTile,
+                    CToolDetails.ToolTitle,
                     MessageBoxButton.OK,
                     MessageBoxImage.Information
                 );
