@@ -715,7 +715,7 @@ namespace PstSplit.ViewModels
         /// </summary>
         private void FinishProcess()
         {
-            Application.Current.Dispatcher.Invoke(new Action(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 if (_isCancelled)
                     return;
@@ -735,7 +735,7 @@ namespace PstSplit.ViewModels
                     MessageBoxButton.OK,
                     MessageBoxImage.Information
                 );
-            }));
+            });
         }
 
         #region SplittingOperations
@@ -755,7 +755,7 @@ namespace PstSplit.ViewModels
             // Runs synchronously on the UI thread: adds a failure row through AddProcessedFile,
             // which also counts it, then removes the entry from the home page list by
             // case-insensitive path match so it is not offered again.
-            Application.Current.Dispatcher.Invoke(new Action(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 // show in processed files area
                 AddProcessedFile(
@@ -779,7 +779,7 @@ namespace PstSplit.ViewModels
                         homeVM.PdfFiles.Remove(toRemove);
                     }
                 }
-            }));
+            });
 
             return false;
         }
@@ -798,14 +798,14 @@ namespace PstSplit.ViewModels
             // MergePdf stops before writing anything.
             if (!File.Exists(_mergeOptions.ExistingPdfPath))
             {
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     MessageBox.Show(
                         "Existing merge PDF has been deleted.",
                         CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
-                }));
+                });
 
                 return false;
             }
@@ -824,7 +824,7 @@ namespace PstSplit.ViewModels
              string size,
              string status)
         {
-            Application.Current.Dispatcher.Invoke(new Action(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 ProcessedFiles.Add(new ProcessedFileInfo
                 {
@@ -832,7 +832,7 @@ namespace PstSplit.ViewModels
                     Size = size,
                     Status = status
                 });
-            }));
+            });
 
             UpdateProcessResult(status);
         }
@@ -892,7 +892,7 @@ namespace PstSplit.ViewModels
                     // An unrecognised mode writes a row that counts neither as success nor
                     // failure, since it bypasses AddProcessedFile.
                     default:
-                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
                             ProcessedFiles.Add(new ProcessedFileInfo
                             {
@@ -900,13 +900,13 @@ namespace PstSplit.ViewModels
                                 Size = pdf.Size,
                                 Status = "Split option not implemented yet"
                             });
-                        }));
+                        });
                         break;
                 }
             }
             catch (Exception ex)
             {
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -914,7 +914,7 @@ namespace PstSplit.ViewModels
                         Size = pdf.Size,
                         Status = "Failed"
                     });
-                }));
+                });
 
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
             }
@@ -941,7 +941,7 @@ namespace PstSplit.ViewModels
             // Number" row.
             if (pageNo < 1 || pageNo > source.Pages.Count)
             {
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -949,7 +949,7 @@ namespace PstSplit.ViewModels
                         Size = pdf.Size,
                         Status = "Invalid Page Number"
                     });
-                }));
+                });
                 return;
             }
 
@@ -974,7 +974,7 @@ namespace PstSplit.ViewModels
             // FileInfo is read after Save so the row shows the real size on disk.
             FileInfo info = new FileInfo(outputFile);
 
-            Application.Current.Dispatcher.Invoke(new Action(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 ProcessedFiles.Add(new ProcessedFileInfo
                 {
@@ -982,7 +982,7 @@ namespace PstSplit.ViewModels
                     Size = FormatSize(info.Length),
                     Status = "Completed"
                 });
-            }));
+            });
 
             // Progress update
             UpdateProgress(1, 1);
@@ -1019,7 +1019,7 @@ namespace PstSplit.ViewModels
                 output.Save(fileName);
 
                 FileInfo info = new FileInfo(fileName);
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1027,7 +1027,7 @@ namespace PstSplit.ViewModels
                         Size = FormatSize(info.Length),
                         Status = "Completed"
                     });
-                }));
+                });
                 UpdateProgress(i, source.Pages.Count);
             }
         }
@@ -1109,7 +1109,7 @@ namespace PstSplit.ViewModels
                         FileInfo fileInfo =
                             new FileInfo(outputFile);
 
-                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
                             ProcessedFiles.Add(new ProcessedFileInfo
                             {
@@ -1121,14 +1121,14 @@ namespace PstSplit.ViewModels
 
                                 Status = "Completed"
                             });
-                        }));
+                        });
                     }
                 }
             }
             catch (Exception ex)
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1136,7 +1136,7 @@ namespace PstSplit.ViewModels
                         Size = pdf.Size,
                         Status = "Failed"
                     });
-                }));
+                });
             }
         }
 
@@ -1212,7 +1212,7 @@ namespace PstSplit.ViewModels
                 FileInfo fileInfo =
                     new FileInfo(outputFile);
 
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1224,12 +1224,12 @@ namespace PstSplit.ViewModels
 
                         Status = "Completed"
                     });
-                }));
+                });
             }
             catch (Exception ex)
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1237,7 +1237,7 @@ namespace PstSplit.ViewModels
                         Size = pdf.Size,
                         Status = "Failed"
                     });
-                }));
+                });
             }
         }
 
@@ -1317,7 +1317,7 @@ namespace PstSplit.ViewModels
                     FileInfo fileInfo =
                         new FileInfo(outputFile);
 
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         ProcessedFiles.Add(new ProcessedFileInfo
                         {
@@ -1329,13 +1329,13 @@ namespace PstSplit.ViewModels
 
                             Status = "Completed"
                         });
-                    }));
+                    });
                 }
             }
             catch (Exception ex)
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1343,7 +1343,7 @@ namespace PstSplit.ViewModels
                         Size = pdf.Size,
                         Status = "Failed"
                     });
-                }));
+                });
             }
         }
 
@@ -1429,7 +1429,7 @@ namespace PstSplit.ViewModels
                     FileInfo fileInfo =
                         new FileInfo(outputFile);
 
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         ProcessedFiles.Add(new ProcessedFileInfo
                         {
@@ -1441,7 +1441,7 @@ namespace PstSplit.ViewModels
 
                             Status = "Completed"
                         });
-                    }));
+                    });
 
                     // Parts are numbered from 1 per source: "<name>_Part_1.pdf",
                     // "<name>_Part_2.pdf" and so on.
@@ -1452,7 +1452,7 @@ namespace PstSplit.ViewModels
             catch (Exception ex)
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1460,7 +1460,7 @@ namespace PstSplit.ViewModels
                         Size = pdf.Size,
                         Status = "Failed"
                     });
-                }));
+                });
             }
         }
 
@@ -1505,7 +1505,7 @@ namespace PstSplit.ViewModels
                     FileInfo fileInfo =
                         new FileInfo(outputFile);
 
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         ProcessedFiles.Add(new ProcessedFileInfo
                         {
@@ -1513,7 +1513,7 @@ namespace PstSplit.ViewModels
                             Size = FormatSize(fileInfo.Length),
                             Status = "Completed"
                         });
-                    }));
+                    });
 
                     Progress =
                     (i * 100.0) / totalPages;
@@ -1522,7 +1522,7 @@ namespace PstSplit.ViewModels
             catch (Exception ex)
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1530,7 +1530,7 @@ namespace PstSplit.ViewModels
                         Size = pdf.Size,
                         Status = "Failed"
                     });
-                }));
+                });
             }
         }
 
@@ -1576,7 +1576,7 @@ namespace PstSplit.ViewModels
                 FileInfo fileInfo =
                     new FileInfo(outputFile);
 
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1584,12 +1584,12 @@ namespace PstSplit.ViewModels
                         Size = FormatSize(fileInfo.Length),
                         Status = "Completed"
                     });
-                }));
+                });
             }
             catch (Exception ex)
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1597,7 +1597,7 @@ namespace PstSplit.ViewModels
                         Size = pdf.Size,
                         Status = "Failed"
                     });
-                }));
+                });
             }
         }
 
@@ -1643,7 +1643,7 @@ namespace PstSplit.ViewModels
                 FileInfo fileInfo =
                     new FileInfo(outputFile);
 
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1651,12 +1651,12 @@ namespace PstSplit.ViewModels
                         Size = FormatSize(fileInfo.Length),
                         Status = "Completed"
                     });
-                }));
+                });
             }
             catch (Exception ex)
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -1664,7 +1664,7 @@ namespace PstSplit.ViewModels
                         Size = pdf.Size,
                         Status = "Failed"
                     });
-                }));
+                });
             }
         }
         #endregion
@@ -1848,14 +1848,14 @@ namespace PstSplit.ViewModels
                 // writes nothing.
                 if (_selectedFiles.Count < 2)
                 {
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         MessageBox.Show(
                             "Please select at least two PDF files.",
                             CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
-                    }));
+                    });
 
                     return;
                 }
@@ -1877,12 +1877,12 @@ namespace PstSplit.ViewModels
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
 
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     MessageBox.Show(ex.Message, CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
-                }));
+                });
             }
         }
 
@@ -1903,14 +1903,14 @@ namespace PstSplit.ViewModels
                 if (_mergeOptions.IsMergeByPageRange &&
                     !HasValidMergeRanges())
                 {
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         MessageBox.Show(
                             "Invalid Merge Page Range.",
                             CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
-                    }));
+                    });
 
                     return;
                 }
@@ -2023,7 +2023,7 @@ namespace PstSplit.ViewModels
                 // Save merged PDF
                 mergedPdf.Save(outputFile);
                 FileInfo info = new FileInfo(outputFile);
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -2031,7 +2031,7 @@ namespace PstSplit.ViewModels
                         Size = FormatSize(info.Length),
                         Status = "Completed"
                     });
-                }));
+                });
                 // Split by size if enabled
                 if (_mergeOptions.IsMergeBySize &&
                     _mergeOptions.SplitSize > 0)
@@ -2045,7 +2045,7 @@ namespace PstSplit.ViewModels
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
 
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -2056,7 +2056,7 @@ namespace PstSplit.ViewModels
                     MessageBox.Show(ex.Message, CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
-                }));
+                });
             }
         }
 
@@ -2071,28 +2071,28 @@ namespace PstSplit.ViewModels
             {
                 if (string.IsNullOrWhiteSpace(_mergeOptions.ExistingPdfPath))
                 {
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         MessageBox.Show(
                             "Please select an existing PDF.",
                             CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
-                    }));
+                    });
 
                     return;
                 }
 
                 if (!File.Exists(_mergeOptions.ExistingPdfPath))
                 {
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         MessageBox.Show(
                             "Selected PDF does not exist.",
                             CToolDetails.ToolTitle,
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
-                    }));
+                    });
 
                     return;
                 }
@@ -2202,7 +2202,7 @@ namespace PstSplit.ViewModels
                 existingPdf.Save(outputPath);
                 existingPdf.Dispose();
                 FileInfo infom = new FileInfo(outputPath);
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -2210,7 +2210,7 @@ namespace PstSplit.ViewModels
                         Size = FormatSize(infom.Length),
                         Status = "Completed"
                     });
-                }));
+                });
 
                 if (_mergeOptions.IsMergeBySize &&
                     _mergeOptions.SplitSize > 0)
@@ -2222,7 +2222,7 @@ namespace PstSplit.ViewModels
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
 
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
@@ -2233,7 +2233,7 @@ namespace PstSplit.ViewModels
                     MessageBox.Show(ex.Message, CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
-                }));
+                });
             }
         }
         /// <summary>
@@ -2322,7 +2322,7 @@ namespace PstSplit.ViewModels
                     FileInfo info =
                         new FileInfo(outputPath);
 
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         ProcessedFiles.Add(new ProcessedFileInfo
                         {
@@ -2331,7 +2331,7 @@ namespace PstSplit.ViewModels
                                 FormatSize(info.Length),
                             Status = "Completed"
                         });
-                    }));
+                    });
 
                     fileNo++;
                     pageNo = lastValidPage + 1;
@@ -2341,12 +2341,12 @@ namespace PstSplit.ViewModels
             {
                 loggers.CLogger.GetObject().WriteLog(ex.ToString());
 
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     MessageBox.Show(ex.Message, CToolDetails.ToolTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
-                }));
+                });
             }
         }
         #endregion
