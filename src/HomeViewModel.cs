@@ -611,7 +611,7 @@ namespace PstSplit.ViewModels
         /// Shows the modal PasswordWindow for the given name and returns its Password when the
         /// dialog reports true, otherwise null.
         /// </summary>
-        private string AskpdfPassword(string fileName)
+        private string AskPdfPassword(string fileName)
         {
             var pass = new PstSplit.Views.PasswordWindow(fileName);
 

@@ -2201,13 +2201,13 @@ namespace PstSplit.ViewModels
                 ApplyDemoWatermark(existingPdf);
                 existingPdf.Save(outputPath);
                 existingPdf.Dispose();
-                FileInfo infom = new FileInfo(outputPath);
+                FileInfo info = new FileInfo(outputPath);
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     ProcessedFiles.Add(new ProcessedFileInfo
                     {
                         FileName = Path.GetFileName(outputPath),
-                        Size = FormatSize(infom.Length),
+                        Size = FormatSize(info.Length),
                         Status = "Completed"
                     });
                 });
@@ -2242,11 +2242,11 @@ namespace PstSplit.ViewModels
         /// SplitSize means GB only when SplitSizeUnit is exactly "GB", otherwise MB: 2 with "MB"
         /// gives 2,097,152 bytes.
         /// </summary>
-        private void SplitMergedPdfBySize(string mergedPdf)
+        private void SplitMergedPdfBySize(string mergedPdfPath)
         {
             try
             {
-                if (!File.Exists(mergedPdf))
+                if (!File.Exists(mergedPdfPath))
                     return;
 
                 long maxBytes =
@@ -2262,7 +2262,7 @@ namespace PstSplit.ViewModels
                 }
 
                 using Aspose.Pdf.Document source =
-                    new Aspose.Pdf.Document(mergedPdf);
+                    new Aspose.Pdf.Document(mergedPdfPath);
 
                 int fileNo = 1;
                 int pageNo = 1;
@@ -2313,8 +2313,8 @@ namespace PstSplit.ViewModels
                     // names of their own.
                     string outputPath =
                         Path.Combine(
-                            Path.GetDirectoryName(mergedPdf),
-                            $"{Path.GetFileNameWithoutExtension(mergedPdf)}_Part_{fileNo}.pdf");
+                            Path.GetDirectoryName(mergedPdfPath),
+                            $"{Path.GetFileNameWithoutExtension(mergedPdfPath)}_Part_{fileNo}.pdf");
                     RemoveAttachments(chunk);
                     ApplyDemoWatermark(chunk);
                     chunk.Save(outputPath);
