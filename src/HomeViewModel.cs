@@ -166,12 +166,10 @@ namespace PstSplit.ViewModels
                                     continue;
                                 }
 
-                                string password;
-
                                 // TryOpenPdf returns false when the user cancels or leaves the
                                 // password prompt blank, and the file is then dropped without a
                                 // message.
-                                if (!TryOpenPdf(fileName, out password))
+                                if (!TryOpenPdf(fileName, out string password))
                                     continue;
 
                                 // For an unprotected file this is the empty string that TryOpenPdf

@@ -52,8 +52,7 @@ namespace PstSplit.ViewModels
         /// </summary>
         private void About(object parameter)
         {
-            aboutus obj = new aboutus();
-            obj.ShowDialog();
+            new aboutus().ShowDialog();
         }
         #endregion
         public HomeViewModel HomePage { get; private set; }

@@ -483,10 +483,6 @@ namespace PstSplit.ViewModels
                     break;
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    CurrentFileName = pdf.FileName;
-                });
-                Application.Current.Dispatcher.Invoke(() =>
-                {
                     Status = "Processing...";
                     CurrentFileName = pdf.FileName;
                 });
