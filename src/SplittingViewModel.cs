@@ -589,7 +589,7 @@ namespace PstSplit.ViewModels
                 parentFolder = DestinationPath;
             }
             _sessionFolder = Path.Combine( parentFolder,
-                             "Solrevo PDF Split and Merge_" + folderName );
+                             CToolDetails.ToolName + "_" + folderName );
 
             // CreateDirectory does nothing if the folder already exists, so a second run the same
             // day reuses it.
