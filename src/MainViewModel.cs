@@ -38,7 +38,7 @@ namespace PstSplit.ViewModels
         public RelayCommand AboutCommand { get; set; }
 
         /// <summary>
-        /// Property for view control according to selection of command Parameter
+        /// The page shown in the window; the pages' commands switch it through Instance.
         /// </summary>
         public object CurrentView
         {

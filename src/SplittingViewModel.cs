@@ -334,7 +334,7 @@ namespace PstSplit.ViewModels
                 #endregion
 
 
-                #region call processfiles form same thread
+                #region Run ProcessFiles on the thread pool
                 // Resets every counter and flag before work starts, so progress and tallies always
                 // begin from zero for this job.
                 IsProcessing = true;
@@ -781,7 +781,7 @@ namespace PstSplit.ViewModels
         }
 
         /// <summary>
-        /// check if exisintg pdf exist or not if that is given in merge operation.
+        /// Checks that the existing PDF chosen for a merge still exists.
         /// </summary>
         /// <returns></returns>
         private bool ValidateExistingMergePdf()
@@ -960,7 +960,7 @@ namespace PstSplit.ViewModels
                 pdf,
                 $"{Path.GetFileNameWithoutExtension(pdf.FileName)}_Page_{pageNo}.pdf");
 
-            // 🧹 Remove attachments again
+            // Remove attachments again
             RemoveAttachments(outputPdf);
             // Apply watermark
             ApplyDemoWatermark(outputPdf);
